@@ -151,7 +151,8 @@ public class CanvasController : MonoBehaviour
                 if (time <= 0f)
                 {
                     // In timed modes, reaching zero ends the round through the same path as
-                    // reaching the finish.
+                    // reaching the finish. The clock stops at zero, not below it.
+                    time = 0f;
                     EndGame();
                 }
             }

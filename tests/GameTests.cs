@@ -171,6 +171,7 @@ public class GameTests : IDisposable
         Run("wait 0.1");
         Assert.DoesNotContain("ball", scene.Screen());
         Assert.Contains("name input", scene.Screen());
+        Assert.Contains("time: 00:0.0", scene.Screen());
     }
 
     [Fact]
