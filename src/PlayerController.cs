@@ -277,7 +277,7 @@ public class PlayerController : MonoBehaviour
     {
         // Kann nicht springen, wenn man in der Luft ist
         // Falls der Spieler gerade nicht in der Luft is aber der Knopf losgelassen wird, dann soll nichts passieren
-        if (inAir || (!(starting) && startTime == 0f))
+        if (inAir || (!starting && startTime == 0f))
         {
             // Ignores presses while airborne, and releases with no charge pending, recognised by
             // startTime being 0.

@@ -260,18 +260,18 @@ public class PlayerPrefsController
             for (int i = boardEntries - 2; i >= index; i--)
             {
                 //PlayerPrefs von einem Score i runterbewegen
-                scores[(i + 1)] = scores[i];
+                scores[i + 1] = scores[i];
                 // Each moved slot is saved right away, so PlayerPrefs stays in the same order as
                 // the arrays.
-                PlayerPrefs.SetInt(stringKey + SCORE + "_" + (i + 1), scores[(i + 1)]);
+                PlayerPrefs.SetInt(stringKey + SCORE + "_" + (i + 1), scores[i + 1]);
 
                 //Das gleiche mit dem Namen
-                names[(i + 1)] = names[i];
-                PlayerPrefs.SetString(stringKey + NAME + "_" + (i + 1), names[(i + 1)]);
+                names[i + 1] = names[i];
+                PlayerPrefs.SetString(stringKey + NAME + "_" + (i + 1), names[i + 1]);
 
                 //Und mit der Zeit
-                times[(i + 1)] = times[i];
-                PlayerPrefs.SetFloat(stringKey + TIME + "_" + (i + 1), times[(i + 1)]);
+                times[i + 1] = times[i];
+                PlayerPrefs.SetFloat(stringKey + TIME + "_" + (i + 1), times[i + 1]);
             }
 
             //Den neuen Highscore speichern
@@ -280,10 +280,10 @@ public class PlayerPrefsController
             PlayerPrefs.SetInt(stringKey + SCORE + "_" + index, points);
 
             names[index] = name;
-            PlayerPrefs.SetString(stringKey + NAME + "_" + (index), name);
+            PlayerPrefs.SetString(stringKey + NAME + "_" + index, name);
 
             times[index] = time;
-            PlayerPrefs.SetFloat(stringKey + TIME + "_" + (index), time);
+            PlayerPrefs.SetFloat(stringKey + TIME + "_" + index, time);
 
 
         }
