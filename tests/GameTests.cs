@@ -1,5 +1,5 @@
 /*
- * One test a job of the game (../shared/JOBS.md), run through the example's scene and typed
+ * One test a job of the game, run through the example's scene and typed
  * commands as a player runs it, then the rules the jobs rest on. Tests run one at a time, since
  * the stand-in's scene and PlayerPrefs are shared; each gets a fresh scene and its own PlayerPrefs
  * file, which the program started as its own process uses too.
